@@ -30,7 +30,7 @@ namespace FileHandler
         void Copy(string sourceFileName, string destFileName, bool overwrite);
         void DeleteFile(string path);
         /// <summary>
-        /// Appends the text as given; no line break is added by callers shown here.
+        /// Appends the text as given; callers that write lines add the line break themselves.
         /// </summary>
         void AppendAllText(string path, string msgLine);
         void DeleteDirectory(string dirPath, bool includeContent);

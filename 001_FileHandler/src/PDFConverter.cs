@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Diagnostics;
 
 namespace FileHandler
@@ -9,9 +10,14 @@ namespace FileHandler
     /// </summary>
     public class PDFConverter
     {
+        /// <summary>
+        /// The office suite's program, from the appSetting LibreOfficePath when it is set.
+        /// </summary>
+        public static string LibreOfficePath => ConfigurationManager.AppSettings["LibreOfficePath"] ?? @"C:\Program Files\LibreOffice\program\soffice.exe";
+
         public static void ConvertToPdf(string filePath, string targetPath)
         {
-            var p = Process.Start(@"C:\Program Files\LibreOffice\program\soffice.exe", @"--headless --convert-to pdf " + Quote(filePath) + " --outdir " + Quote(targetPath));
+            var p = Process.Start(LibreOfficePath, @"--headless --convert-to pdf " + Quote(filePath) + " --outdir " + Quote(targetPath));
             p.WaitForExit();
         }
 

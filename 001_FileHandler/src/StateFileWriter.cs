@@ -40,7 +40,7 @@ namespace FileHandler
                     // Name is taken per write, so lines roll to a new file when the local date
                     // changes, e.g. Monitor_05032024.txt.
                     var fileName = GetFileName();
-                    _fileHandler.AppendAllText(fileName, msgLine);
+                    _fileHandler.AppendAllText(fileName, msgLine + Environment.NewLine);
                 }
             }
             catch (Exception ex)

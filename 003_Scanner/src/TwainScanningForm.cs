@@ -92,16 +92,16 @@ namespace Scanner
                     if (ScanSettings.SkipSecondPageScan) //skip even scanning
                     {
                         step = 2;
-                        //since the even index is each page - 1 (because we are starting from 0) we always start from the odd
-                        if (!ScanSettings.EvenPageScanning) 
+                        //since the even page's index is the page - 1 (because we are starting from 0), even pages start from index 1
+                        if (ScanSettings.EvenPageScanning) 
                         {
                             startIndex = 1;
                         }
                     }                   
                     
                     // With SkipSecondPageScan set, every other transferred page is kept. For 6
-                    // pages, EvenPageScanning keeps indices 0, 2 and 4; otherwise it keeps 1, 3
-                    // and 5. Without the setting, every page is kept.
+                    // pages, EvenPageScanning keeps indices 1, 3 and 5 (pages 2, 4 and 6);
+                    // otherwise it keeps 0, 2 and 4. Without the setting, every page is kept.
                     for (int i = startIndex; i < dibPtr.Count; i+=step)
                     {
                         var dip = Twain.GlobalLock((IntPtr)dibPtr[i]);

@@ -15,7 +15,7 @@ namespace ScannerSignerDesktopClient
                     }
                 case ScanningMethod.Twain:
                     {
-                        return ScannerType.Twain;
+                        return ScannerType.TwainScanner;
                     }
             }
             // Any other scanning method, including an undefined enum value, falls back to the WIA

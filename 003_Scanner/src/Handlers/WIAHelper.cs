@@ -20,14 +20,14 @@ namespace Scanner.Handlers
 
         /// <summary>
         /// Sizes are in inches, width first, built from millimetres; A4 is 210 x 297 mm, about 8.27
-        /// x 11.69 in. A6 lists the longer side second as 105, so it is wider than tall.
+        /// x 11.69 in. Every size is portrait, taller than wide.
         /// </summary>
         public static Dictionary<PageSizeType, SizeF> PagesSizesValues =
             new Dictionary<PageSizeType, SizeF>()
         {
             { PageSizeType.A4, new SizeF(MmToInch(210), MmToInch(297)) },
             { PageSizeType.A5, new SizeF(MmToInch(148), MmToInch(210)) },
-            { PageSizeType.A6, new SizeF(MmToInch(148), MmToInch(105)) }
+            { PageSizeType.A6, new SizeF(MmToInch(105), MmToInch(148)) }
         };
 
         /// <summary>

@@ -28,4 +28,18 @@ namespace ScannerSignerDesktopClient.Models
         [Required]
         public string fileBase64Data { get; set; }
     }
+
+    /// <summary>
+    /// The scanner driver kind the website asks for in StartScanning.
+    /// </summary>
+    public enum ScanningMethod
+    {
+        WIA,
+        Twain
+    }
+
+    public enum FileFormatTypes
+    {
+        Pdf
+    }
 }

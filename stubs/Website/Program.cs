@@ -50,7 +50,8 @@ _ = Task.Run(async () =>
     }
 });
 
-Console.WriteLine($"Website stand-in: hub {hubPath}, API /api, files stored in {storeDirectory}");
+app.Lifetime.ApplicationStarted.Register(() =>
+    Console.WriteLine($"Website stand-in: hub {hubPath}, API /api, files stored in {storeDirectory}"));
 app.Run();
 
 public class ScannerHub : Hub

@@ -17,8 +17,10 @@ namespace FileHandler
 
         public static void ConvertToPdf(string filePath, string targetPath)
         {
-            var p = Process.Start(LibreOfficePath, @"--headless --convert-to pdf " + Quote(filePath) + " --outdir " + Quote(targetPath));
-            p.WaitForExit();
+            using (var p = Process.Start(LibreOfficePath, @"--headless --convert-to pdf " + Quote(filePath) + " --outdir " + Quote(targetPath)))
+            {
+                p.WaitForExit();
+            }
         }
 
         private static string Quote(string value)

@@ -114,6 +114,11 @@ namespace Scanner
                         _images.Add(bitmap);
 
                     }
+                    // The source hands over every page's memory, kept or skipped, to be freed here.
+                    foreach (IntPtr dibHandle in dibPtr)
+                    {
+                        Twain.GlobalFree(dibHandle);
+                    }
 
                     PdfHandler ph = new PdfHandler(_fileHandler, _log);
                     PdfAsBase64 = ph.FromBitmapListToBase64Process(_images, ScanSettings.WorkingDirectory, true);
@@ -177,6 +182,9 @@ namespace Scanner
             catch (Exception ex)
             {
                 _log.Error($"Error in scanning form ", ex);
+                EndingScan();
+                _tw.CloseSrc();
+                Close();
             }
         }
 

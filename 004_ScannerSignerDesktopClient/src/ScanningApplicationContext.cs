@@ -31,10 +31,17 @@ namespace ScannerSignerDesktopClient
 
             _log = log;
             // Setup runs off the constructor so the message loop can start; the task is discarded,
-            // so its exceptions are not observed here.
+            // so a failure is logged here.
             _ = Task.Run(async () =>
             {
-                await ScanningProcess();
+                try
+                {
+                    await ScanningProcess();
+                }
+                catch (Exception ex)
+                {
+                    await _log.Error("Setup failed, the client is not ready", ex);
+                }
             });
         }
 

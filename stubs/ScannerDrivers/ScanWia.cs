@@ -1,5 +1,7 @@
 // Stand-in for the ScanWIA wrapper over WIA: a scanner device is a folder of page images, fed one
-// page (two in duplex) per PerformScan, each drawn into the extent at the resolution asked for.
+// page (two in duplex) per PerformScan, each drawn into the extent at the resolution asked for. A
+// page file that is no image jams the paper.
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -90,7 +92,16 @@ namespace ScanWIA
             var images = new List<Image>();
             for (int i = 0; i < DeviceSettings.Pages && pending.Count > 0; i++)
             {
-                using (var source = new Bitmap(pending.Dequeue()))
+                Bitmap page;
+                try
+                {
+                    page = new Bitmap(pending.Dequeue());
+                }
+                catch (ArgumentException)
+                {
+                    throw new COMException("The paper is jammed", unchecked((int)0x80210002));
+                }
+                using (var source = page)
                 {
                     var scan = new Bitmap(PictureSettings.HorizontalExtent, PictureSettings.VerticalExtent);
                     scan.SetResolution(PictureSettings.HorizontalResolution, PictureSettings.VerticalResolution);

@@ -1,7 +1,8 @@
 // Stand-in for the TWAIN driver layer (TwainLib): the source is the folder named by
-// SCANNER_STUB_FOLDER. Once Acquire has enabled it, PassMessage reports TransferReady for the
-// next message the window's filter sees (CloseRequest when the folder holds no pages), and
-// TransferPictures hands each page over as a packed 24-bit DIB in unmanaged memory.
+// SCANNER_STUB_FOLDER, and with none named Acquire fails. Once Acquire has enabled it,
+// PassMessage reports TransferReady for the next message the window's filter sees (CloseRequest
+// when the folder holds no pages), and TransferPictures hands each page over as a packed 24-bit
+// DIB in unmanaged memory, which GlobalFree releases.
 using System;
 using System.Collections;
 using System.Drawing;
@@ -43,8 +44,7 @@ namespace TwainLib
 
         public void Acquire()
         {
-            // No folder named is a source with no pages.
-            _openSource = _selectedSource ?? PageFolder.Chosen ?? "";
+            _openSource = _selectedSource ?? PageFolder.Chosen ?? throw new InvalidOperationException("No TWAIN source is available");
             // The source answers through the window's message queue.
             Control.FromHandle(_hwnd)?.BeginInvoke((Action)(() => { }));
         }
@@ -81,6 +81,12 @@ namespace TwainLib
 
         public static void GlobalUnlock(IntPtr handle)
         {
+        }
+
+        public static IntPtr GlobalFree(IntPtr handle)
+        {
+            Marshal.FreeHGlobal(handle);
+            return IntPtr.Zero;
         }
 
         private static IntPtr ToDib(Bitmap page)

@@ -156,7 +156,8 @@ namespace ScannerSigner.Tests
 
             var pdf = await context.DoScanningProcess(ScanningMethod.Twain);
 
-            Assert.Equal(3, TestFiles.PageSizes(Convert.FromBase64String(pdf)).Length);
+            // At 150 dpi, 100 pixels are 48 points: the pages come from the TWAIN source as they are.
+            Assert.Equal(new[] { 48, 96, 144 }, Array.ConvertAll(TestFiles.PageSizes(Convert.FromBase64String(pdf)), s => s.Width));
         }
 
         [Fact]

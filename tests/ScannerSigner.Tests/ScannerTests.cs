@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using FileHandler;
 using Scanner;
 using Scanner.Handlers;
@@ -45,6 +46,20 @@ namespace ScannerSigner.Tests
             Assert.Equal("", pdf);
         }
 
+        [Fact]
+        public void WiaScanThatJamsGivesNothing()
+        {
+            var folder = TestFiles.PageFolder(100, 200);
+            _fileHandler.WriteXmldataByType(WiaSettingsFile, typeof(WIASettings), new WIASettings { ScannerDeviceId = folder });
+            var handler = _factory.GetScanHandler(ScannerType.Wia);
+            Assert.NotEmpty(handler.ScanDocument());
+
+            // A page that is no image jams the stand-in scanner after the first two.
+            File.WriteAllText(Path.Combine(folder, "page3.png"), "no image");
+
+            Assert.Equal("", handler.ScanDocument());
+        }
+
         [Theory]
         [InlineData(true, new[] { 96, 192 })]
         [InlineData(false, new[] { 48, 96, 144, 192 })]
@@ -61,6 +76,19 @@ namespace ScannerSigner.Tests
             // At 150 dpi, 100 pixels are 48 points.
             var sizes = TestFiles.PageSizes(Convert.FromBase64String(pdf));
             Assert.Equal(pageWidths, Array.ConvertAll(sizes, s => s.Width));
+        }
+
+        [Fact]
+        public void TwainScanWithNoSourceEndsWithNothing()
+        {
+            Environment.SetEnvironmentVariable("SCANNER_STUB_FOLDER", null);
+            var handler = _factory.GetScanHandler(ScannerType.TwainScanner);
+            handler.SelectScanner(IntPtr.Zero);
+
+            var scan = Task.Run(() => handler.ScanDocument());
+
+            Assert.True(scan.Wait(30000), "the TWAIN scanning form never closed");
+            Assert.True(string.IsNullOrEmpty(scan.Result));
         }
     }
 }

@@ -63,12 +63,13 @@ namespace Scanner.Handlers
             catch (System.Runtime.InteropServices.COMException cex)
             {
                 // An empty feeder surfaces as a COMException, so pages gathered before it are
-                // still returned.
+                // still returned; any other error fails the scan.
                 int wiaErrorCode = GetWiaErrorCode(cex);
                 if (wiaErrorCode != WiaErrorPaperEmpty)
                 {
                     // some other type of error occurred
                     string errorMessage = WiaException.GetMessageFromComException(cex);
+                    throw new WiaException(errorMessage);
                 }
             }
             return bitmaps;

@@ -81,23 +81,24 @@ namespace Scanner.Handlers
             try
             {
                 var pdfHandler = new PdfHandler(_fileHandler, _log);
+                var scannedBitmaps = WIAHelper.Scan(scannerDevice);
                 try
                 {
-                    var scannedBitmaps = WIAHelper.Scan(scannerDevice);
-
                     PdfAsBase64 = pdfHandler.FromBitmapListToBase64Process(scannedBitmaps, ScanSettings.WorkingDirectory, true);
-
+                }
+                finally
+                {
                     foreach (var scannedBitmap in scannedBitmaps)
                     {
                         scannedBitmap.Dispose();
                     } 
                 }
-                catch{}
             }
 
             catch (Exception ex)
             {
                 _log.Error("Error while trying scan using WIA and save new document", ex);
+                return emptyValue;
             }
 
             return PdfAsBase64;

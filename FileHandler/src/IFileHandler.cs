@@ -37,7 +37,7 @@ namespace FileHandler
         void Move(string sourceFileName, string destFileName);
         void ConvertToPdf(string filePath, string targetPath);
         IEnumerable<string> EnumerateFiles(string path, string searchPattern);
-        string[] GetFiles(string diectoryPath, string searchPath);
+        string[] GetFiles(string directoryPath, string searchPath);
         string GetDirectoryName(string path);
         void CreateDirectory(string path);
         string GetFileName(string path);

@@ -39,7 +39,7 @@ namespace FileHandler
 
         public IEnumerable<string> EnumerateFiles(string path, string searchPattern) => Directory.EnumerateFiles(path, searchPattern);
 
-        public string[] GetFiles(string diectoryPath, string searchPath) => Directory.GetFiles(diectoryPath, searchPath);
+        public string[] GetFiles(string directoryPath, string searchPath) => Directory.GetFiles(directoryPath, searchPath);
 
         public string GetDirectoryName(string path) => Path.GetDirectoryName(path);
 

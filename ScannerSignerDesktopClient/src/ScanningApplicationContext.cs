@@ -103,7 +103,7 @@ namespace ScannerSignerDesktopClient
 
                 await _log.Debug($"Client request Authorization header scheme: {client.DefaultRequestHeaders.Authorization.Scheme}");
 
-                UploadFileRequestDTO UploadFileRequestDTO = new UploadFileRequestDTO
+                UploadFileRequestDTO uploadFileRequest = new UploadFileRequestDTO
                 {
                     fileType = FileFormatTypes.Pdf,
                     fileBase64Data = scanResult,
@@ -113,7 +113,7 @@ namespace ScannerSignerDesktopClient
                 // The endpoint takes a list, so the single file is wrapped.
                 List<UploadFileRequestDTO> uploadFilesRequests = new List<UploadFileRequestDTO>
                 {
-                    UploadFileRequestDTO
+                    uploadFileRequest
                 };
 
                 var jsonMessage = JsonConvert.SerializeObject(uploadFilesRequests);
@@ -181,16 +181,16 @@ namespace ScannerSignerDesktopClient
             Scanner.ScanSettings.WorkingDirectory = GeneralSettings.ScanningWorkingDirectory;
             Scanner.ScanSettings.WiaSettingsFilePath = GeneralSettings.WiaSettingsFilePath;
 
-            FileHandler.IFileHandler _fileHandler = new FileHandler.WindowsFileHandler();
+            FileHandler.IFileHandler fileHandler = new FileHandler.WindowsFileHandler();
 
-            ScannerType _scannerType = ScannerSelector.GetScannerType(scanningMethod);
+            ScannerType scannerType = ScannerSelector.GetScannerType(scanningMethod);
             
-            ScannerFactory scannerFactory = new ScannerFactory(_fileHandler, _log);
-            Scanner.Interfaces.IScan scanHandler = scannerFactory.GetScanHandler(_scannerType);
+            ScannerFactory scannerFactory = new ScannerFactory(fileHandler, _log);
+            Scanner.Interfaces.IScan scanHandler = scannerFactory.GetScanHandler(scannerType);
 
             // Only TWAIN selects a source before scanning; other types scan with the handler as
             // returned.
-            switch(_scannerType)
+            switch(scannerType)
             {
                 case ScannerType.TwainScanner:
                     scanHandler.SelectScanner(System.IntPtr.Zero);

@@ -138,7 +138,7 @@ namespace Scanner.Handlers
                 
                 // Saves the whole settings object, so the page, resolution and mode values are
                 // written back along with the new scanner.
-                SaveSettingsPathToPath(wiaSettingsFilePath);
+                SaveSettingsToPath(wiaSettingsFilePath);
             }
             catch (Exception ex)
             {
@@ -154,7 +154,7 @@ namespace Scanner.Handlers
                 _log.Info("setting file (WIASettings.xml) not found at path: " + wiaSettingsFilePath);
 
                 // Writes the defaults so a settings file exists on the next run.
-                SaveSettingsPathToPath(wiaSettingsFilePath);
+                SaveSettingsToPath(wiaSettingsFilePath);
             }
             else ReadSettingFromPath(wiaSettingsFilePath);
         }
@@ -177,7 +177,7 @@ namespace Scanner.Handlers
             }
         }
 
-        private void SaveSettingsPathToPath(string path)
+        private void SaveSettingsToPath(string path)
         {
             try
             {

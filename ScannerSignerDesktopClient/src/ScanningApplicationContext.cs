@@ -167,7 +167,7 @@ namespace ScannerSignerDesktopClient
                 await _log.Error("Get request failed. Status code: " + serverResponse.StatusCode.ToString());
                 await _connection.InvokeAsync("DesktopClientException", $"Cannot save scanned data on website: {serverResponse.StatusCode}");
                 throw new Exception($"Cannot save scanned data on Web site: {serverResponse.StatusCode}");
-            };
+            }
         }
         /// <summary>
         /// Copies GeneralSettings into the static ScanSettings before every scan, so changes

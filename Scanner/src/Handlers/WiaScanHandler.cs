@@ -62,8 +62,7 @@ namespace Scanner.Handlers
                     return emptyValue;
                 }
 
-                var device = ScanWIA.WiaDevice.AsScannerDevice(ScanWIA.WiaDevice.FromDeviceId(Settings.ScannerDeviceId));
-                scannerDevice = device;
+                scannerDevice = ScanWIA.WiaDevice.AsScannerDevice(ScanWIA.WiaDevice.FromDeviceId(Settings.ScannerDeviceId));
                 SetScannerSettings(scannerDevice);
             }
             catch (Exception ex)
